@@ -32,7 +32,7 @@ namespace RENTERA.Tests
             }
             Assert.StartsWith(DateTime.Today.ToString("d") + " $", Log(project)[4]);
 
-            File.WriteAllLines(project.Replace(".rvt", "_TimeTracker.txt"), yesterday);
+            WriteLog(project, yesterday);
             Report(project);
             Assert.Equal(yesterday, Log(project));
         }
@@ -134,8 +134,13 @@ namespace RENTERA.Tests
         static string Project(params string[] logLines)
         {
             string project = Path.Combine(NewFolder(), "house.rvt");
-            File.WriteAllLines(project.Replace(".rvt", "_TimeTracker.txt"), logLines);
+            WriteLog(project, logLines);
             return project;
+        }
+
+        static void WriteLog(string project, string[] logLines)
+        {
+            File.WriteAllLines(project.Replace(".rvt", "_TimeTracker.txt"), logLines);
         }
 
         static string[] Log(string project)
