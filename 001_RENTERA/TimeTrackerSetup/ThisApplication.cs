@@ -22,9 +22,9 @@ namespace TimeTrackerSetup
                 return;
             }
 
-            // Same path as WallUpdater reads: ".rvt" replaced by "_TimeTracker.txt". An existing log
-            // is left as it is.
-            string timeTrackerlogFilePath = fileNavPath.Replace(".rvt", "_TimeTracker.txt");
+            // Same path as WallUpdater reads: the model's path without its extension, plus
+            // "_TimeTracker.txt". An existing log is left as it is.
+            string timeTrackerlogFilePath = Path.ChangeExtension(fileNavPath, null) + "_TimeTracker.txt";
             if (File.Exists(timeTrackerlogFilePath))
             {
                 return;

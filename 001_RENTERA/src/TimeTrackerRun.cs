@@ -87,8 +87,9 @@ namespace RENTERA
             // path
             string projectName = doc.Title;
             string fileNavPath = doc.PathName;
-            // The log takes the project path, with ".rvt" replaced by "_TimeTracker.txt".
-            string timeTrackerlogFilePath = fileNavPath.Replace(".rvt", "_TimeTracker.txt");
+            // The log takes the model's path without its extension, plus "_TimeTracker.txt", so it is
+            // never the model file itself, whatever its extension or case.
+            string timeTrackerlogFilePath = Path.ChangeExtension(fileNavPath, null) + "_TimeTracker.txt";
 
 
             // last l.a. time
@@ -247,8 +248,15 @@ namespace RENTERA
             // start a new log in case the file cannot be read as a log
             catch
             {
-                 // Appends a fresh header with logging on and a 10-minute idle limit after
-                 // whatever content the unreadable file already holds.
+                 // A log that already holds day lines is left as it is, and the error goes on to
+                 // Revit, which reports the updater's failure to the user.
+                 if (File.ReadAllLines(timeTrackerlogFilePath).Any(line => line.Contains("#")))
+                 {
+                     throw;
+                 }
+
+                 // Else appends a fresh header with logging on and a 10-minute idle limit after
+                 // whatever content the file already holds.
                  TextWriter tw1 = new StreamWriter(timeTrackerlogFilePath, true);
 
                     tw1.WriteLine("on");

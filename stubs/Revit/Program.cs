@@ -43,7 +43,7 @@ namespace Revit
 
             updaterApplication.OnShutdown(application);
 
-            string log = doc.PathName.Replace(".rvt", "_TimeTracker.txt");
+            string log = Path.ChangeExtension(doc.PathName, null) + "_TimeTracker.txt";
             Console.WriteLine(File.Exists(log) ? File.ReadAllText(log) : "no time log at " + log);
         }
     }

@@ -198,7 +198,16 @@ namespace Autodesk.Revit.DB
             {
                 if (triggers[item.Key].Count > 0)
                 {
-                    item.Value.Execute(data);
+                    // As Revit does, an updater's error is reported by the updater's name, and the
+                    // change goes on.
+                    try
+                    {
+                        item.Value.Execute(data);
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.Error.WriteLine("Updater '" + item.Value.GetUpdaterName() + "' has experienced a problem: " + ex.Message);
+                    }
                 }
             }
         }

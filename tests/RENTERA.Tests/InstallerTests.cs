@@ -73,13 +73,14 @@ namespace RENTERA.Tests
         }
 
         [Fact]
-        public void UninstallWithoutTheKeyThrowsAndLeavesTheManifests()
+        public void UninstallWithoutTheKeyStillRemovesTheManifests()
         {
             Directory.CreateDirectory(Path.Combine(Addins, "2024"));
             File.WriteAllText(Path.Combine(Addins, "2024", "TimeTracker.addin"), "<RevitAddIns />");
 
-            Assert.ThrowsAny<Exception>(() => Setup(null).Uninstall(new Hashtable()));
-            Assert.True(File.Exists(Path.Combine(Addins, "2024", "TimeTracker.addin")));
+            Setup(null).Uninstall(new Hashtable());
+
+            Assert.False(File.Exists(Path.Combine(Addins, "2024", "TimeTracker.addin")));
         }
 
         static RegistryKey Registry()

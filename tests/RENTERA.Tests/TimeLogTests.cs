@@ -88,20 +88,30 @@ namespace RENTERA.Tests
             string off = Project("off", "00:10:00", Header, Day(-1, "17:00:00", "02:00:00"), Separator, Sum + "2:00:00");
             string[] before = Log(off);
             string none = Path.Combine(NewFolder(), "house.rvt");
+            string family = Path.Combine(NewFolder(), "chair.rfa");
+            File.WriteAllText(family, "model");
 
             Change(off);
             Change(none);
+            Change(family);
 
             Assert.Equal(before, Log(off));
             Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(none)));
+            Assert.Equal(new[] { family }, Directory.GetFiles(Path.GetDirectoryName(family)));
+            Assert.Equal("model", File.ReadAllText(family));
         }
 
         [Fact]
-        public void UnreadableLogGetsAFreshHeaderAppended()
+        public void UnreadableFileGetsAFreshHeaderAppendedAndAnUnreadableLogIsLeftAsItWas()
         {
             string project = Project("broken");
+            string[] edited = { "on", "00:10:00", Header, Day(-1, "17:00:00", "2h"), Separator, Sum + "2:00:00" };
+            string editedProject = Project(edited);
 
             Change(project);
+            Assert.Throws<FormatException>(() => Change(editedProject));
+
+            Assert.Equal(edited, Log(editedProject));
 
             string[] log = Log(project);
             Assert.Equal(new[] { "broken", "on", "00:10:00", Header }, new[] { log[0], log[1], log[2], log[3] });
@@ -140,12 +150,12 @@ namespace RENTERA.Tests
 
         static void WriteLog(string project, string[] logLines)
         {
-            File.WriteAllLines(project.Replace(".rvt", "_TimeTracker.txt"), logLines);
+            File.WriteAllLines(Path.ChangeExtension(project, null) + "_TimeTracker.txt", logLines);
         }
 
         static string[] Log(string project)
         {
-            return File.ReadAllLines(project.Replace(".rvt", "_TimeTracker.txt"));
+            return File.ReadAllLines(Path.ChangeExtension(project, null) + "_TimeTracker.txt");
         }
 
         static UpdaterData Modified(string project)

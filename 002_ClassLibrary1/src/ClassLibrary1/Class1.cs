@@ -39,9 +39,8 @@ namespace ClassLibrary1
             bool addinDirExist = Directory.Exists(myAddinPath);
             RegistryKey sKEY = null;
             sKEY = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-            // DeleteSubKeyTree throws if the key is absent, and then uninstall stops before any
-            // manifest is removed.
-            sKEY.DeleteSubKeyTree(@"SOFTWARE\Wow6432Node\RENTERA\Revit API RENTERA TimeTracker 2024");
+            // An absent key is passed over, so the manifests are removed all the same.
+            sKEY.DeleteSubKeyTree(@"SOFTWARE\Wow6432Node\RENTERA\Revit API RENTERA TimeTracker 2024", false);
             
             if (addinDirExist)
             {
@@ -70,8 +69,11 @@ namespace ClassLibrary1
             sKEY = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
             // Stores the full names of the helper assemblies as loaded by this installer, so the
             // recorded versions match the shipped libraries.
-            sKEY.CreateSubKey(@"SOFTWARE\Wow6432Node\RENTERA\Revit API RENTERA TimeTracker 2024", RegistryKeyPermissionCheck.ReadWriteSubTree).SetValue("XceedVersion", typeof(Xceed.Wpf.Toolkit.PropertyGrid.PropertyGrid).Assembly.FullName);
-            sKEY.CreateSubKey(@"SOFTWARE\Wow6432Node\RENTERA\Revit API RENTERA TimeTracker 2024", RegistryKeyPermissionCheck.ReadWriteSubTree).SetValue("OokiiVersion", typeof(CredentialDialog).Assembly.FullName);
+            RegistryKey productKEY = sKEY.CreateSubKey(@"SOFTWARE\Wow6432Node\RENTERA\Revit API RENTERA TimeTracker 2024", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            productKEY.SetValue("XceedVersion", typeof(Xceed.Wpf.Toolkit.PropertyGrid.PropertyGrid).Assembly.FullName);
+            productKEY.SetValue("OokiiVersion", typeof(CredentialDialog).Assembly.FullName);
+            productKEY.Close();
+            sKEY.Close();
 
             string myAddinPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Autodesk\Revit\Addins" ;
             bool addinDirExist = Directory.Exists(myAddinPath);
