@@ -23,15 +23,14 @@ namespace RENTERA
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             string thisAssemblyPath = Assembly.GetExecutingAssembly().Location;
-            string dllpath = Path.GetDirectoryName(thisAssemblyPath) + "\\Resources\\TimeTrackerSetup" + ".dll";
-            string asmPath = Assembly.GetExecutingAssembly().Location;
+            string dllpath = Path.GetDirectoryName(thisAssemblyPath) + "\\Resources\\TimeTrackerSetup.dll";
             string className = "ThisApplication";
 
             // payload Dll from Resources
-            byte[] abc = File.ReadAllBytes(dllpath);
+            byte[] dllBytes = File.ReadAllBytes(dllpath);
             // Loading from bytes keeps the file unlocked, so the module can be replaced while
             // Revit runs.
-            Assembly assembly = Assembly.Load(abc);
+            Assembly assembly = Assembly.Load(dllBytes);
 
             IEnumerable<Type> types = GetTypesSafely(assembly);
 
@@ -44,10 +43,9 @@ namespace RENTERA
                     {
                         object instance = Activator.CreateInstance(item);
                         // The arguments must match the Execute signature in the loaded module. The
-                        // third argument is this add-in's own path.
-                        object[] args = new object[] { commandData, asmPath, elements };
-                        object name = null;
-                        name = item.InvokeMember("Execute",
+                        // second argument is this add-in's own path.
+                        object[] args = new object[] { commandData, thisAssemblyPath, elements };
+                        item.InvokeMember("Execute",
                             BindingFlags.InvokeMethod,
                             null,
                             instance,
