@@ -29,19 +29,17 @@ namespace RENTERA
             PushButton pushButton0 = ribbonPanel.AddItem(b0) as PushButton;
             pushButton0.ToolTip = "Time tracker will create txt file with record of time spend on project";
             // contextual help
-            var bm = new ContextualHelp(ContextualHelpType.Url, "https://rentera.example/#TimeTracker");
-            pushButton0.SetContextualHelp(bm);
+            var contextualHelp = new ContextualHelp(ContextualHelpType.Url, "https://rentera.example/#TimeTracker");
+            pushButton0.SetContextualHelp(contextualHelp);
 
 
 
             // --------------
             //icon files
 
-            string thisdll = Assembly.GetExecutingAssembly().Location;
-
             // The icon is expected in a Resources folder beside this assembly. Loading the image
             // fails at startup if the file is missing.
-            string pushButton0logo = Path.GetDirectoryName(thisdll) + "\\Resources\\TimeTrackerSetup.png";
+            string pushButton0logo = Path.GetDirectoryName(thisAssemblyPath) + "\\Resources\\TimeTrackerSetup.png";
             Uri logo0Uri = new Uri(pushButton0logo);
             BitmapImage logo0 = new BitmapImage(logo0Uri);
             pushButton0.LargeImage = logo0;
@@ -83,7 +81,7 @@ namespace RENTERA
             // name, whichever call created it.
             try
             {
-                RibbonPanel panel0 = a.CreateRibbonPanel(tabName, "Settings");
+                a.CreateRibbonPanel(tabName, "Settings");
             }
             catch { }
 
