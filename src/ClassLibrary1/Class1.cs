@@ -37,8 +37,7 @@ namespace ClassLibrary1
             
             string myAddinPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Autodesk\Revit\Addins";
             bool addinDirExist = Directory.Exists(myAddinPath);
-            RegistryKey sKEY = null;
-            sKEY = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+            RegistryKey sKEY = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
             // An absent key is passed over, so the manifests are removed all the same.
             sKEY.DeleteSubKeyTree(@"SOFTWARE\Wow6432Node\RENTERA\Revit API RENTERA TimeTracker 2024", false);
             
@@ -65,8 +64,7 @@ namespace ClassLibrary1
 
         public override void Install(System.Collections.IDictionary stateSaver)
         {
-            RegistryKey sKEY = null;
-            sKEY = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+            RegistryKey sKEY = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
             // Stores the full names of the helper assemblies as loaded by this installer, so the
             // recorded versions match the shipped libraries.
             RegistryKey productKEY = sKEY.CreateSubKey(@"SOFTWARE\Wow6432Node\RENTERA\Revit API RENTERA TimeTracker 2024", RegistryKeyPermissionCheck.ReadWriteSubTree);
