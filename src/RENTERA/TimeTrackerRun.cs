@@ -126,8 +126,7 @@ namespace RENTERA
                 // read the idle time limit from the second line
 
                 string time = timeTrakerLog[1];
-                string a = time;
-                TimeSpan limitTimeToAlert = TimeSpan.Parse(a);
+                TimeSpan limitTimeToAlert = TimeSpan.Parse(time);
 
                 // datum 
                 int index = lineSD.IndexOf("$");
@@ -155,28 +154,26 @@ namespace RENTERA
 
                 //load last time
                 TimeSpan gapTime = time0 - LateActivityTime;
-                string gapTime0 = gapTime.ToString();
                 
                 // what will be added
                 TimeSpan workingNow1 = TimeSpan.Parse(s1Brfore);
-                TimeSpan gapToAds = TimeSpan.Parse(gapTime0);
-                TimeSpan adsDate = workingNow1;
+                TimeSpan newWorkingTime = workingNow1;
 
                 // Only gaps shorter than the idle limit count as work. With a limit of 00:10:00, a
                 // last activity at 10:00:00 and now 10:04:00, working time 01:00:00 becomes
                 // 01:04:00. A 15-minute gap adds nothing.
                 if (gapTime < limitTimeToAlert)
                 {
-                    adsDate = workingNow1 + gapToAds;
+                    newWorkingTime = workingNow1 + gapTime;
                 }
                 else
                 {
-                    adsDate = workingNow1;
+                    newWorkingTime = workingNow1;
                 }
 
                 // ----- compute gabtime in all file for sum
 
-                TimeSpan sumTime = TimeSpan.Parse("00:00:00");
+                TimeSpan sumTime = TimeSpan.Zero;
                 // The total is rebuilt from every line holding "#", and the header has none.
                 // Today's stored value is already included, so only today's increase is added
                 // below.
@@ -202,7 +199,7 @@ namespace RENTERA
                 // sum 
                 if (sd0.ToString() == date0.ToString())
                 {
-                    sumTime = sumTime + (adsDate - workingNow1);
+                    sumTime = sumTime + (newWorkingTime - workingNow1);
                 }
 
                 //TimeSpan 
@@ -220,7 +217,7 @@ namespace RENTERA
                     File.WriteAllLines(timeTrackerlogFilePath, lineToRemove.Take(lineToRemove.Count() - 3));
                     TextWriter tw1 = new StreamWriter(timeTrackerlogFilePath, true);
 
-                    tw1.WriteLine(sDate + " $   " + LastActivityTime + "    $ #" + adsDate.ToString());
+                    tw1.WriteLine(sDate + " $   " + LastActivityTime + "    $ #" + newWorkingTime.ToString());
                     tw1.WriteLine("------------------------------------------" );
                     tw1.WriteLine("                         sum:  " + sumTotalOut);
 
@@ -282,7 +279,7 @@ namespace RENTERA
             return "Time tracker:will create txt file with record of time spend on project";
         }
         /// <summary>
-        /// class the gives the priority 
+        /// gives the priority
         /// </summary>
         /// <returns></returns>
         public ChangePriority GetChangePriority()
@@ -291,7 +288,7 @@ namespace RENTERA
             return ChangePriority.DoorsOpeningsWindows;
         }
         /// <summary>
-        /// class the gives the updater ID 
+        /// gives the updater ID
         /// </summary>
         /// <returns></returns>
         public UpdaterId GetUpdaterId()
@@ -299,7 +296,7 @@ namespace RENTERA
             return m_updaterId;
         }
         /// <summary>
-        /// class the gives us the Updater name 
+        /// gives the updater name
         /// </summary>
         /// <returns></returns>
         public string GetUpdaterName()
